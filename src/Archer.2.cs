@@ -5,9 +5,8 @@ using Microsoft.Xna.Framework.Graphics;
 namespace DragonForce
 {
     // archer class
-    public class Archer
+    public partial class Archer
     {
-        public BoundingSphere sourceSphere;
         public Vector2 convertedPosition;
         /// <summary>
         /// Set when the archer dies, together with deathDirection and isDead.
@@ -17,7 +16,6 @@ namespace DragonForce
 
         public Quaternion quatPos;
 
-        public Vector3 position;
         public Matrix archerMatrix = Matrix.Identity;
         public int health = 100;
         public int attackRange;
@@ -28,7 +26,6 @@ namespace DragonForce
         public float elevation;
 
         public int level = 1;
-        public int serial;
 
         public int fireTimer = 0;
         /// <summary>

@@ -11,7 +11,7 @@ namespace DragonForce
     /// Plain data record for one archer; Game1 fills every field when the archer is created, in the
     /// initial tower population or in a later spawn.
     /// </summary>
-    public class Archer
+    public partial class Archer
     {
         /// <summary>
         /// Equal to the serial of the tower that created it; nothing else links the archer to that
@@ -20,13 +20,9 @@ namespace DragonForce
         public int serial; // what tower spawned this?
         public Vector3 position; // absolute world position of archer
         public Vector3 target; // who is the archer attacking?
-        public Matrix archerMatrix;
         public float timer; // when nothing to shoot, do "sightseeing"
         public float fireballTimer; // this determines when an arrow is spawned
-        public int fireThreshold; // timer must cross this to create fireball
-        public int level;
         public bool isSeeing, isWaiting;
-        public float attackRange;
         public BoundingSphere sourceSphere;
     }
 }

@@ -336,13 +336,13 @@ namespace DragonForce
             if (button == 1)
             {
                 spriteBatch.Draw(TEXaButton, new Vector2(x - 20, (screenHeight * 0.65f) + 20), null, Color.White, 0, new Vector2(30, 30), buttonScale, SpriteEffects.None, 0);
-                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20 + 3, (screenHeight * 0.65f) + 3), new Color(0, 0, 0, drawColor.A));
+                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20 + 3, (screenHeight * 0.65f) + 3), new Color(0, 0, 0, (int)drawColor.A));
                 spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20, (screenHeight * 0.65f)), drawColor);
             }
             if (button == 2)
             {
                 spriteBatch.Draw(TEXbButton, new Vector2(x - 20, (screenHeight * 0.75f) + 20), null, Color.White, 0, new Vector2(30, 30), buttonScale, SpriteEffects.None, 0);
-                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20 + 3, (screenHeight * 0.75f) + 3), new Color(0, 0, 0, drawColor.A));
+                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20 + 3, (screenHeight * 0.75f) + 3), new Color(0, 0, 0, (int)drawColor.A));
                 spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20, (screenHeight * 0.75f)), drawColor);
             }
             // Plain text with no custom height goes at 70% of the screen height. A non-zero
@@ -362,15 +362,15 @@ namespace DragonForce
             if (button == 10)
             {
                 spriteBatch.Draw(TEXaButton, new Vector2(x - 20, (screenHeight * customHeight) + 20), null, Color.White, 0, new Vector2(30, 30), buttonScale, SpriteEffects.None, 0);
-                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20 + 3, (screenHeight * customHeight) + 3), new Color(0, 0, 0, drawColor.A));
+                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20 + 3, (screenHeight * customHeight) + 3), new Color(0, 0, 0, (int)drawColor.A));
                 spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20, (screenHeight * customHeight)), drawColor);
             }
             if (button == 11)
             {
                 // Button 11 ignores drawColor and takes its fade from creditColor's alpha, always
                 // in white.
-                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20 + 3, (screenHeight * customHeight) + 3), new Color(0, 0, 0, player.creditColor.A));
-                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20, (screenHeight * customHeight)), new Color(255, 255, 255, player.creditColor.A));
+                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20 + 3, (screenHeight * customHeight) + 3), new Color(0, 0, 0, (int)player.creditColor.A));
+                spriteBatch.DrawString(spriteFont, text, new Vector2(x + 20, (screenHeight * customHeight)), new Color(255, 255, 255, (int)player.creditColor.A));
             }
         }
         public void createScreenShake(int duration)

@@ -7,15 +7,13 @@ namespace DragonForce
     /// Defaults such as fireThreshold 200 and attackRange 100 are per instance; setMages writes
     /// each level's values into gameplay, not into these fields.
     /// </summary>
-    public class Mage
+    public partial class Mage
     {
         // ENEMIES
 
-        public BoundingSphere sourceSphere;
         public Vector3 deathSpeed;
         public Vector3 deathDirection;
         public Quaternion quatPos;
-        public Vector3 position;
         public Matrix mageMatrix = Matrix.Identity;
         public Vector2 convertedPosition;
         public int health = 500;
@@ -27,7 +25,6 @@ namespace DragonForce
         public int frame;
         public int frameTimer = 0;
         public int frameThreshold = 3;
-        public int serial;
         public int level = 1;
         public int fireTimer = 0;
         public int fireThreshold = 200;

@@ -11,7 +11,7 @@ namespace DragonForce
     /// Plain data record for one mage, with the same fields as Archer; Game1 fills them at creation
     /// or spawn.
     /// </summary>
-    public class Mage
+    public partial class Mage
     {
         /// <summary>
         /// Equal to the serial of the tower that created it; nothing else links the mage to that
@@ -20,13 +20,9 @@ namespace DragonForce
         public int serial; // what tower spawned this?
         public Vector3 position; // absolute world position of mage
         public Vector3 target; // who is the mage attacking?
-        public Matrix mageMatrix;
         public float timer; // when nothing to shoot, do "sightseeing"
         public float fireballTimer; // this determines when a spell is spawned
-        public int fireThreshold; // timer must cross this to create fireball
-        public int level;
         public bool isSeeing, isWaiting;
-        public float attackRange;
         public BoundingSphere sourceSphere;
     }
 }
