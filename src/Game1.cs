@@ -247,6 +247,9 @@ namespace DragonForce
             graphics = new GraphicsDeviceManager(this);
 
             graphics.PreferMultiSampling = true;
+            // MonoGame turns the preference into a request for 32 samples, which a device
+            // without them refuses; ask for the 4 that Initialize sets below.
+            graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
             graphics.PreferredBackBufferWidth = screenWidth;
             graphics.PreferredBackBufferHeight = screenHeight;
             graphics.IsFullScreen = true;
