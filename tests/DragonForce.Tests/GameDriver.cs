@@ -2,11 +2,15 @@
 // test, and plays a virtual controller on it (SDL's virtual joystick, made inside this process).
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using DragonForce;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -42,15 +46,19 @@ namespace DragonForce.Tests
             Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight,
         };
 
+        // MonoGame takes the first thread that uses it as its UI thread for good, so every game
+        // in this process runs on this one thread.
+        static readonly BlockingCollection<Action> gameThread = new BlockingCollection<Action>();
+
         static GameDriver()
         {
+            new Thread(() => { foreach (Action run in gameThread.GetConsumingEnumerable()) run(); }) { IsBackground = true }.Start();
             // SDL_Quit may unload the GL libraries between games; keeping them loaded lets the
             // next game in this process create its context.
             foreach (string lib in new[] { "libGL.so.1", "libEGL.so.1", "libGLX.so.0" })
                 NativeLibrary.TryLoad(lib, out _);
         }
 
-        readonly Thread thread;
         readonly SemaphoreSlim go = new SemaphoreSlim(0), paused = new SemaphoreSlim(0);
         IntPtr joystick;
         int framesLeft;
@@ -58,12 +66,16 @@ namespace DragonForce.Tests
         Exception failure;
 
         public Game1 Game { get; private set; }
+        public string SaveFolder { get; private set; }
         public bool Exited { get; private set; }
 
-        public GameDriver()
+        /// <summary>Starts the game; fullMode plays as a purchased game, and saves go to a fresh folder.</summary>
+        public GameDriver(bool fullMode = false)
         {
-            thread = new Thread(Run);
-            thread.Start();
+            Guide.IsTrialMode = !fullMode;
+            SaveFolder = Path.Combine(Path.GetTempPath(), "dragonforce-test-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", SaveFolder);
+            gameThread.Add(Run);
             Wait();
             // Run's first Update comes before the loop; from here on each pause is inside a frame
             // whose Draw follows.
@@ -252,7 +264,70 @@ namespace DragonForce.Tests
                 go.Release();
                 paused.Wait();
             }
-            thread.Join();
+            Guide.IsTrialMode = true;
+            if (Directory.Exists(SaveFolder))
+                Directory.Delete(SaveFolder, true);
+        }
+
+        // Ways through the game, each by the controller as a player would go.
+
+        /// <summary>From the press-start screen: Start, then the main menu.</summary>
+        public void ToMainMenu()
+        {
+            Gameplay.gameState = "Frontend";
+            Frames(1);
+            Press(Buttons.Start);
+        }
+
+        /// <summary>Main menu, New Game, the warning's New Game, then A on the Controls screen: "Upgrade".</summary>
+        public void NewGame()
+        {
+            ToMainMenu();
+            Press(Buttons.A);
+            Press(Buttons.A);
+            Press(Buttons.A);
+        }
+
+        /// <summary>A on the Upgrade screen (at the given level), then waits for the briefing.</summary>
+        public void Upgrade(int level)
+        {
+            Gameplay.level = level;
+            Press(Buttons.A);
+            Until(() => Gameplay.gameState == "Mission", 300);
+        }
+
+        /// <summary>A new game played from the given level: Upgrade, briefing, then A starts the mission.</summary>
+        public void StartMission(int level)
+        {
+            NewGame();
+            Upgrade(level);
+            Press(Buttons.A);
+        }
+
+        public Vector3 PlayerPosition
+        {
+            get { return Field<Camera>("camera").desiredTarget; }
+        }
+
+        public void PlacePlayer(Vector3 position)
+        {
+            SetField("cubeWorld", Matrix.CreateTranslation(position));
+            Frames(1);
+        }
+
+        public List<Tower> Towers
+        {
+            get { return Field<List<Tower>>("myTowerList"); }
+        }
+
+        public List<Archer> Archers
+        {
+            get { return Field<List<Archer>>("myArcherList"); }
+        }
+
+        public List<Mage> Mages
+        {
+            get { return Field<List<Mage>>("myMageList"); }
         }
     }
 }
