@@ -1108,7 +1108,7 @@ namespace DragonForce
                     player.winCondition = 1;
                     GamePad.SetVibration(controllingPlayer, 0, 0);
                 };
-                if (player.health <= 0)
+                if (player.health <= 0 && player.winCondition == 0)
                 {
                     SPEECHdefeat.Play();
                     player.winCondition = 2;

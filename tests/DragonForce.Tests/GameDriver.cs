@@ -62,6 +62,7 @@ namespace DragonForce.Tests
         readonly SemaphoreSlim go = new SemaphoreSlim(0), paused = new SemaphoreSlim(0);
         IntPtr joystick;
         int framesLeft;
+        bool drawing;
         Action onDraw;
         Exception failure;
 
@@ -134,11 +135,17 @@ namespace DragonForce.Tests
             public override void Update(GameTime gameTime)
             {
                 if (--driver.framesLeft > 0)
+                {
+                    if (!driver.drawing)
+                        Game.SuppressDraw();
                     return;
+                }
                 driver.paused.Release();
                 driver.go.Wait();
                 if (driver.framesLeft < 0)
                     Game.Exit();
+                if (!driver.drawing)
+                    Game.SuppressDraw();
             }
 
             public override void Draw(GameTime gameTime)
@@ -155,12 +162,16 @@ namespace DragonForce.Tests
                 throw new Exception("the game failed", failure);
         }
 
-        /// <summary>Runs n more frames (Update and the Draw before it) and pauses after the last Update.</summary>
-        public void Frames(int n)
+        /// <summary>
+        /// Runs n more frames (Update and the Draw before it) and pauses after the last Update;
+        /// draw: false skips their drawing, which no game rule reads, to save time.
+        /// </summary>
+        public void Frames(int n, bool draw = true)
         {
             if (Exited)
                 throw new InvalidOperationException("the game has exited", failure);
             framesLeft = n;
+            drawing = draw;
             go.Release();
             Wait();
         }
@@ -172,7 +183,7 @@ namespace DragonForce.Tests
             {
                 if (condition())
                     return;
-                Frames(1);
+                Frames(1, draw: false);
             }
             if (!condition())
                 throw new TimeoutException("condition not reached in " + max + " frames");
