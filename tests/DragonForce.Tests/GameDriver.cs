@@ -34,10 +34,10 @@ namespace DragonForce.Tests
         }
 
         delegate int RumbleCallback(IntPtr userdata, ushort low, ushort high);
-        static readonly RumbleCallback rumbleCallback = (userdata, low, high) => { LastRumble = (low, high); return 0; };
+        static readonly RumbleCallback rumbleCallback = (userdata, low, high) => { PeakRumble = Math.Max(PeakRumble, Math.Max(low, high)); return 0; };
 
-        /// <summary>The last motor strengths the game sent to the controller (0 to 65535).</summary>
-        public static (ushort Low, ushort High) LastRumble;
+        /// <summary>The strongest motor strength the game has sent to the controller (0 to 65535).</summary>
+        public static int PeakRumble;
 
         static readonly Buttons[] sdlButtons =
         {
@@ -100,7 +100,7 @@ namespace DragonForce.Tests
                         rumble = Marshal.GetFunctionPointerForDelegate(rumbleCallback),
                     };
                     joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtualEx(ref desc));
-                    LastRumble = (0, 0);
+                    PeakRumble = 0;
                     game.Components.Add(new Stepper(this));
                     game.Run();
                 }
