@@ -189,6 +189,13 @@ namespace DragonForce.Tests
                 throw new TimeoutException("condition not reached in " + max + " frames");
         }
 
+        /// <summary>Waits (the game paused) for work the game runs on other threads, such as saving.</summary>
+        public void WaitFor(Func<bool> condition)
+        {
+            if (!SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(20)))
+                throw new TimeoutException("condition not reached in 20 s");
+        }
+
         public void Hold(Buttons button, bool down)
         {
             SDL_JoystickSetVirtualButton(joystick, Array.IndexOf(sdlButtons, button), (byte)(down ? 1 : 0));

@@ -101,7 +101,8 @@ namespace DragonForce.Tests
                 game.Until(() => game.Gameplay.gameState == "Upgrade", 300);
                 Assert.Equal(2, game.Gameplay.level);
                 string save = Path.Combine(game.SaveFolder, "DragonForce", "savegame.sav");
-                game.Until(() => File.Exists(save) && File.ReadAllText(save).Contains("<level>2</level>"), 300);
+                game.WaitFor(() => !game.Player.savingGame);
+                Assert.Contains("<level>2</level>", File.ReadAllText(save));
             }
         }
 

@@ -54,7 +54,7 @@ namespace DragonForce.Tests
             using (GameDriver game = new GameDriver(fullMode: true))
             {
                 game.NewGame();
-                game.Until(() => File.Exists(SaveFile(game)) && !game.Player.savingGame, 300);
+                game.WaitFor(() => File.Exists(SaveFile(game)) && !game.Player.savingGame);
                 Assert.Contains("<level>1</level>", File.ReadAllText(SaveFile(game)));
             }
             using (GameDriver game = new GameDriver(fullMode: true))
@@ -65,7 +65,7 @@ namespace DragonForce.Tests
                     new System.Xml.Serialization.XmlSerializer(typeof(Gameplay)).Serialize(file, saved);
 
                 Continue(game);
-                game.Until(() => game.Gameplay.gameState == "Upgrade", 300);
+                game.WaitFor(() => game.Gameplay.gameState == "Upgrade");
                 Assert.Equal(6, game.Gameplay.level);
                 Assert.Equal(125, game.Gameplay.playerMaxHealth);
                 Assert.Equal(Color.Purple, game.Gameplay.backgroundColor);
@@ -81,6 +81,7 @@ namespace DragonForce.Tests
             using (GameDriver game = new GameDriver(fullMode: true))
             {
                 Continue(game);
+                game.WaitFor(() => Directory.Exists(Path.GetDirectoryName(SaveFile(game))));
                 game.Frames(30);
                 Assert.Equal("Frontend", game.Gameplay.gameState);
                 Assert.Equal(1, game.Gameplay.level);
