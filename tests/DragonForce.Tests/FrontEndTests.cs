@@ -76,6 +76,7 @@ namespace DragonForce.Tests
             {
                 game.ToMainMenu();
                 BloomComponent bloom = game.Field<BloomComponent>("bloom");
+                VideoPlayer videoPlayer = game.Field<VideoPlayer>("videoPlayer");
                 float sdLine = game.Field<SpriteFont>("TEXTdragonForceHD").LineSpacing;
                 game.Player.menuItem = 3;
                 game.Press(Buttons.A);
@@ -83,6 +84,7 @@ namespace DragonForce.Tests
                 game.Press(Buttons.A);
                 Assert.Equal(1920, game.Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
                 Assert.NotSame(bloom, game.Field<BloomComponent>("bloom"));
+                Assert.NotSame(videoPlayer, game.Field<VideoPlayer>("videoPlayer"));
                 Assert.True(game.Field<SpriteFont>("TEXTdragonForceHD").LineSpacing > sdLine);
                 Assert.True(game.LitPixels(new Rectangle(960, 0, 960, 1080)) > 100, "the menu is centred on 1920");
 

@@ -80,7 +80,7 @@ namespace DragonForce.Tests
         }
 
         [Fact]
-        public void FireballsCostEnergyAndDamageWallsAndArchers()
+        public void FireballsCostEnergyAndDamageWallsArchersAndMages()
         {
             using (GameDriver game = new GameDriver())
             {
@@ -98,6 +98,14 @@ namespace DragonForce.Tests
                 Fire(game);
                 game.Until(() => archer.health < 100, 40);
                 Assert.Equal(50, archer.health);
+
+                Mage mage = new Mage { position = archer.position };
+                game.Archers.Remove(archer);
+                game.Mages.Add(mage);
+                game.Frames(40, draw: false);
+                Fire(game);
+                game.Until(() => mage.health < 500, 40);
+                Assert.Equal(450, mage.health);
             }
         }
 
@@ -188,16 +196,22 @@ namespace DragonForce.Tests
         }
 
         [Fact]
-        public void MageTowersSpawnMagesUpToTheirLimit()
+        public void MageTowersSpawnMagesWhoCastAtThePlayer()
         {
             using (GameDriver game = new GameDriver())
             {
                 game.StartMission(3);
+                game.Towers.ForEach(t => t.archerTowerSpawnThreshold = int.MaxValue);
+                game.Archers.Clear();
                 Tower mageTower = game.Towers.Single(t => t.type == 4);
                 mageTower.mageTowerSpawnThreshold = 0;
                 game.Frames(10, draw: false);
                 Assert.Equal(game.Gameplay.maximumMagesPerTower, mageTower.occupyingMages);
                 Assert.Equal(game.Gameplay.maximumMagesPerTower, game.Mages.Count(m => m.serial == mageTower.serial));
+
+                game.PlacePlayer(new Vector3(0, -75, -100));
+                game.Until(() => game.Player.health < 100, 1500);
+                Assert.Equal(80, game.Player.health);
             }
         }
 

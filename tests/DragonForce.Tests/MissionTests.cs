@@ -67,7 +67,16 @@ namespace DragonForce.Tests
 
         [Theory]
         [InlineData(1)]
+        [InlineData(2)]
         [InlineData(3)]
+        [InlineData(4)]
+        [InlineData(5)]
+        [InlineData(6)]
+        [InlineData(7)]
+        [InlineData(8)]
+        [InlineData(9)]
+        [InlineData(10)]
+        [InlineData(11)]
         [InlineData(12)]
         public void StartingAMissionBuildsItsLevelAndPlacesThePlayer(int level)
         {
