@@ -10,6 +10,16 @@ namespace DragonForce.Tests
     {
         static readonly Rectangle Screen = new Rectangle(0, 0, 1280, 720);
 
+        /// <summary>Opens a main menu entry (1 to 5) and picks its second option.</summary>
+        static void PickSecondOption(GameDriver game, int entry)
+        {
+            game.ToMainMenu();
+            game.Player.menuItem = entry;
+            game.Press(Buttons.A);
+            game.Press(Buttons.DPadDown);
+            game.Press(Buttons.A);
+        }
+
         [Fact]
         public void IntroPlaysTheVideosThenTheFrontEndStartsTheTheme()
         {
@@ -74,14 +84,10 @@ namespace DragonForce.Tests
         {
             using (GameDriver game = new GameDriver())
             {
-                game.ToMainMenu();
                 BloomComponent bloom = game.Field<BloomComponent>("bloom");
                 VideoPlayer videoPlayer = game.Field<VideoPlayer>("videoPlayer");
                 float sdLine = game.Field<SpriteFont>("TEXTdragonForceHD").LineSpacing;
-                game.Player.menuItem = 3;
-                game.Press(Buttons.A);
-                game.Press(Buttons.DPadDown);
-                game.Press(Buttons.A);
+                PickSecondOption(game, 3);
                 Assert.Equal(1920, game.Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
                 Assert.NotSame(bloom, game.Field<BloomComponent>("bloom"));
                 Assert.NotSame(videoPlayer, game.Field<VideoPlayer>("videoPlayer"));
@@ -101,11 +107,7 @@ namespace DragonForce.Tests
         {
             using (GameDriver game = new GameDriver())
             {
-                game.ToMainMenu();
-                game.Player.menuItem = 4;
-                game.Press(Buttons.A);
-                game.Press(Buttons.DPadDown);
-                game.Press(Buttons.A);
+                PickSecondOption(game, 4);
                 Assert.False(game.Player.musicOn);
                 Assert.NotEqual(MediaState.Playing, MediaPlayer.State);
                 game.Press(Buttons.DPadUp);
@@ -120,11 +122,7 @@ namespace DragonForce.Tests
         {
             using (GameDriver game = new GameDriver())
             {
-                game.ToMainMenu();
-                game.Player.menuItem = 5;
-                game.Press(Buttons.A);
-                game.Press(Buttons.DPadDown);
-                game.Press(Buttons.A);
+                PickSecondOption(game, 5);
                 Assert.Equal(1, game.Player.menu);
                 Assert.Equal(5, game.Player.menuItem);
 

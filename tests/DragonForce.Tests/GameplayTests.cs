@@ -14,8 +14,10 @@ namespace DragonForce.Tests
             return game.Towers.Single(t => t.position.X == x);
         }
 
+        /// <summary>Waits out the fireball's reload (fireSpeed 40 frames), then pulls the right trigger.</summary>
         static void Fire(GameDriver game)
         {
+            game.Frames(41, draw: false);
             game.Axis(5, 1);
             game.Frames(2);
             game.Axis(5, 0);
@@ -86,7 +88,6 @@ namespace DragonForce.Tests
             {
                 game.StartMission(1);
                 game.PlacePlayer(new Vector3(0, -110, -110));
-                game.Frames(40, draw: false);
                 Fire(game);
                 Assert.Equal(95, game.Player.energy);
                 game.Until(() => At(game, 0).health < 300, 40);
@@ -94,7 +95,6 @@ namespace DragonForce.Tests
 
                 Archer archer = new Archer { position = new Vector3(0, -115, -100) };
                 game.Archers.Add(archer);
-                game.Frames(40, draw: false);
                 Fire(game);
                 game.Until(() => archer.health < 100, 40);
                 Assert.Equal(50, archer.health);
@@ -102,7 +102,6 @@ namespace DragonForce.Tests
                 Mage mage = new Mage { position = archer.position };
                 game.Archers.Remove(archer);
                 game.Mages.Add(mage);
-                game.Frames(40, draw: false);
                 Fire(game);
                 game.Until(() => mage.health < 500, 40);
                 Assert.Equal(450, mage.health);
@@ -115,7 +114,6 @@ namespace DragonForce.Tests
             using (GameDriver game = new GameDriver())
             {
                 game.StartMission(1);
-                game.Frames(40, draw: false);
                 Fire(game);
                 Assert.Equal(95, game.Player.energy);
                 game.Frames(340, draw: false);
@@ -123,6 +121,7 @@ namespace DragonForce.Tests
                 game.Until(() => game.Player.energy == 100, 40);
 
                 game.Player.energy = 4;
+                game.Gameplay.playerEnergyRegenPauseTimer = 0;
                 int shots = game.Field<System.Collections.Generic.List<PlayerBullet>>("myPlayerBulletList").Count;
                 Fire(game);
                 Assert.Equal(4, game.Player.energy);
@@ -162,13 +161,11 @@ namespace DragonForce.Tests
                 Tower keep = At(game, -30);
                 keep.occupyingArchers = 1;
                 game.PlacePlayer(new Vector3(-30, -110, -110));
-                game.Frames(40, draw: false);
                 Fire(game);
                 game.Frames(30, draw: false);
                 Assert.Equal(800, keep.health);
 
                 keep.occupyingArchers = 0;
-                game.Frames(40, draw: false);
                 Fire(game);
                 game.Until(() => keep.health < 800, 40);
                 Assert.Equal(750, keep.health);
