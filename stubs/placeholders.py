@@ -17,23 +17,23 @@ ASSETS = {
         Textures/HUD/BloodSplat Textures/HUD/Complete Textures/HUD/Failed Textures/HUD/HealthBar
         Textures/HUD/Radar Textures/HUD/Target Textures/Map Textures/Pin Textures/Sprites/Dust
         Textures/Sprites/Explosion Textures/Sprites/Fireball Textures/Sprites/Glow
-        Textures/Sprites/Smoke Textures/Sprites/Spark Textures/Sprites/Spawn Textures/Trial''',
+        Textures/Sprites/Smoke Textures/Sprites/Spark Textures/Sprites/Spawn Textures/Trial'''.split(),
     'SoundEffect': '''FrontEnd/MenuMove FrontEnd/MenuSelect Sound/ArcherDie1 Sound/ArrowHit
         Sound/ArrowWhiz Sound/Collapse Sound/Countdown Sound/Explosion Sound/Fire Sound/Fireball
         Sound/Heal Sound/Regen Sound/Roar1 Sound/Roar2 Sound/Switch Sound/TitleEffect
         Sound/WingFlap1 Speech/BehindYou Speech/CoverMe Speech/Defeat Speech/Die Speech/Lookout
         Speech/Reinforcements Speech/Reloading Speech/Scream1 Speech/Scream2 Speech/Spell1
         Speech/Spell2 Speech/Spell3 Speech/TargetDestroyed Speech/TargetEngaged Speech/Victory
-        Speech/WatchFlanks Speech/Watchout''' + ''.join(' Speech/Level_%d' % i for i in range(1, 13)),
-    'Song': 'FrontEnd/ThemeSong Music/Omen',
+        Speech/WatchFlanks Speech/Watchout'''.split() + ['Speech/Level %d' % i for i in range(1, 13)],
+    'Song': ['FrontEnd/ThemeSong', 'Music/Omen'],
     'Model': '''terrain Scenario/Skybox Scenario/SkyboxX Models/Player/DragonDrop
         Models/Scenario/Tower Models/Scenario/TowerWallH Models/Scenario/TowerWallV
         Models/Scenario/MageTower Models/Enemies/Archer/ArcherAim Models/Enemies/Archer/ArcherDie
-        Models/Enemies/Archer/Arrow Models/Enemies/Mage/MageDie'''
-        + ''.join(' Models/Player/DragonFly_0_%d' % i for i in range(30))
-        + ''.join(' Models/Enemies/Mage/MageSpell_%d' % i for i in range(9)),
-    'Effect': 'AdvancedRadialBlur',
-    'Video': 'FrontEnd/IntroVideo FrontEnd/TitleVideo FrontEnd/DragonVideo',
+        Models/Enemies/Archer/Arrow Models/Enemies/Mage/MageDie'''.split()
+        + ['Models/Player/DragonFly_0_%d' % i for i in range(30)]
+        + ['Models/Enemies/Mage/MageSpell_%d' % i for i in range(9)],
+    'Effect': ['AdvancedRadialBlur'],
+    'Video': ['FrontEnd/IntroVideo', 'FrontEnd/TitleVideo', 'FrontEnd/DragonVideo'],
 }
 
 READER = 'Microsoft.Xna.Framework.Content.%sReader'
@@ -138,8 +138,7 @@ def video():
 
 def main(out):
     for kind, names in ASSETS.items():
-        for name in names.split():
-            name = name.replace('_', ' ') if name.startswith('Speech/Level_') else name
+        for name in names:
             path = os.path.join(out, name + '.xnb')
             os.makedirs(os.path.dirname(path), exist_ok=True)
             if kind == 'Song':
