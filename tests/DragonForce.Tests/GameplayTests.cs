@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -122,10 +123,10 @@ namespace DragonForce.Tests
 
                 game.Player.energy = 4;
                 game.Gameplay.playerEnergyRegenPauseTimer = 0;
-                int shots = game.Field<System.Collections.Generic.List<PlayerBullet>>("myPlayerBulletList").Count;
+                int shots = game.Field<List<PlayerBullet>>("myPlayerBulletList").Count;
                 Fire(game);
                 Assert.Equal(4, game.Player.energy);
-                Assert.Equal(shots, game.Field<System.Collections.Generic.List<PlayerBullet>>("myPlayerBulletList").Count);
+                Assert.Equal(shots, game.Field<List<PlayerBullet>>("myPlayerBulletList").Count);
             }
         }
 
@@ -145,7 +146,7 @@ namespace DragonForce.Tests
                 game.Frames(60, draw: false);
                 game.Axis(5, 0);
                 Assert.True(game.Player.energy <= 91, "one energy every six frames");
-                Assert.Contains(game.Field<System.Collections.Generic.List<PlayerBullet>>("myPlayerBulletList"), b => b.type == 1);
+                Assert.Contains(game.Field<List<PlayerBullet>>("myPlayerBulletList"), b => b.type == 1);
 
                 game.Press(Buttons.RightShoulder);
                 Assert.Equal(2, game.Player.fireType);
@@ -185,7 +186,7 @@ namespace DragonForce.Tests
 
                 game.PlacePlayer(new Vector3(0, -110, -150));
                 game.Until(() => game.Player.health < 100, 2000);
-                Assert.NotEmpty(game.Field<System.Collections.Generic.List<ScreenFX>>("myScreenFXList"));
+                Assert.NotEmpty(game.Field<List<ScreenFX>>("myScreenFXList"));
                 Assert.True(game.Player.screenShakeDuration > 0);
                 game.Frames(2, draw: false);
                 Assert.True(GameDriver.PeakRumble > 30000, "a hit rumbles the pad");
@@ -237,7 +238,7 @@ namespace DragonForce.Tests
                 keep.health = 0;
                 game.PlacePlayer(new Vector3(-30, -110, -130));
                 game.Frames(30, draw: false);
-                Assert.Contains(game.Field<System.Collections.Generic.List<PointSprite>>("myPointSpriteList"), p => p.type == 1);
+                Assert.Contains(game.Field<List<PointSprite>>("myPointSpriteList"), p => p.type == 1);
                 game.Until(() => !game.Towers.Contains(keep), 600);
                 game.Frames(2, draw: false);
                 Assert.True(GameDriver.PeakRumble > 0, "a collapse within reach rumbles the pad");
