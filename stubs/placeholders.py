@@ -2,9 +2,10 @@
 """Placeholder content generator (a stand-in for the game's missing art, sound and video).
 
 Writes a blank .xnb for every asset Game1 loads that MonoGame's content builder cannot build on
-this machine: transparent 1x1 textures, short silent sounds, silent songs (an .ogg beside each),
-one plain lit box for every model, the radial blur effect (GLSL for OpenGL) and the video
-stand-in's clips. The two fonts are real SpriteFonts built by the content builder
+this machine: transparent 1x1 textures (the HUD bars' one opaque white), short silent sounds,
+silent songs (an .ogg beside each), one plain lit box for every model (the dragon's small, the
+terrain's a flat ground slab), the radial blur effect (GLSL for OpenGL) and the video stand-in's
+clips. The two fonts are real SpriteFonts built by the content builder
 (src/Content/Content.mgcb). Usage: placeholders.py OUTPUT_CONTENT_FOLDER
 """
 import os, shutil, struct, sys
@@ -69,8 +70,10 @@ def xnb(readers, body, shared=()):
     return b'XNBd' + bytes([5, 0]) + struct.pack('<I', len(data) + 10) + data
 
 
-def texture():
-    return xnb([READER % 'Texture2D'], i32(0, 1, 1, 1, 4) + bytes(4))
+def texture(name):
+    """1x1 and transparent; the HUD bars' texture is opaque white, as Game1 tints it."""
+    pixel = b'\xff' * 4 if name == 'Textures/HUD/HealthBar' else bytes(4)
+    return xnb([READER % 'Texture2D'], i32(0, 1, 1, 1, 4) + pixel)
 
 
 def sound(ms=50, rate=22050):
@@ -84,7 +87,18 @@ def song(ogg_name):
     return xnb([READER % 'Song', READER % 'Int32'], text(ogg_name) + uvarint(2) + i32(500))
 
 
-def box(half=0.5):
+def model(name):
+    """The unit box. The dragon is drawn at scale 7 in front of the camera, so its box is 1.5 units
+    across there; the terrain is drawn in world coordinates, so its box is the ground: top at the
+    castles' base (Gameplay.castleLevel, -120), over the flight area (X -255..250, Z -260..250)."""
+    if name.startswith('Models/Player/Dragon'):
+        return box(half=(0.75 / 7,) * 3)
+    if name == 'terrain':
+        return box(centre=(-2.5, -125, -5), half=(252.5, 5, 255))
+    return box()
+
+
+def box(centre=(0, 0, 0), half=(0.5, 0.5, 0.5)):
     """One bone, one mesh, one part: a lit box with clockwise (front) faces seen from outside."""
     vertices, indices = b'', []
     for axis in range(3):
@@ -97,12 +111,13 @@ def box(half=0.5):
             v[(axis + 2) % 3] = 1
             base = len(indices) // 6 * 4
             for du, dv in ((-1, -1), (1, -1), (1, 1), (-1, 1)):
-                p = [half * (n[k] + du * u[k] + dv * v[k]) for k in range(3)]
+                p = [centre[k] + half[k] * (n[k] + du * u[k] + dv * v[k]) for k in range(3)]
                 vertices += f32(*p) + f32(*n)
             indices += [base, base + 2, base + 1, base, base + 3, base + 2]
     identity = f32(1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1)
     body = struct.pack('<I', 1) + b'\0' + identity + b'\0' + struct.pack('<I', 0)
-    body += i32(1) + b'\0' + b'\x01' + f32(0, 0, 0, half * 3 ** 0.5) + b'\0' + i32(1)
+    radius = sum(h * h for h in half) ** 0.5
+    body += i32(1) + b'\0' + b'\x01' + f32(*centre, radius) + b'\0' + i32(1)
     body += i32(0, 24, 0, 12) + b'\0' + uvarint(1) + uvarint(2) + uvarint(3)
     body += b'\x01' + b'\0'
     declaration = i32(24, 2, 0, 2, 0, 0, 12, 2, 3, 0)
@@ -146,9 +161,10 @@ def main(out):
                 shutil.copyfile(os.path.join(HERE, 'placeholders', 'silence.ogg'),
                                 os.path.join(os.path.dirname(path), ogg))
                 data = song(ogg)
+            elif kind in ('Texture2D', 'Model'):
+                data = {'Texture2D': texture, 'Model': model}[kind](name)
             else:
-                data = {'Texture2D': texture, 'SoundEffect': sound, 'Model': box,
-                        'Effect': radial_blur, 'Video': video}[kind]()
+                data = {'SoundEffect': sound, 'Effect': radial_blur, 'Video': video}[kind]()
             with open(path, 'wb') as f:
                 f.write(data)
 
