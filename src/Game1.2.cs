@@ -52,7 +52,9 @@ namespace DragonForce
         #region DRAGON UPDATE
         if (gameplay.gameState == "Dragon")
         {
-            videoPlayer.Play(VIDdragonVideo);
+            // Played until the pause below, which then holds.
+            if (postPauseTimer == 0)
+                videoPlayer.Play(VIDdragonVideo);
             dragonTimer += 1;
 
             if (dragonTimer > dragonThreshold)
@@ -640,9 +642,7 @@ namespace DragonForce
                     if (player.menuItem == 3)
                     {
                         FXmenuSelect.Play();
-                        // The state set here is "Menu", which none of the blocks in this Update
-                        // method handle.
-                        gameplay.gameState = "Menu";
+                        gameplay.gameState = "Frontend";
                         player.menu = 1;
                         player.menuItem = 1;
                         if (player.musicOn == true)
@@ -818,6 +818,8 @@ namespace DragonForce
                     gameplay.gameState = "Mission";
                     // Indexed directly by level. SPEECHlevel must therefore hold an entry at every
                     // level number from 1 to 12, and index 0 is never used.
+                    if (SPEECHlevelInstance != null)
+                        SPEECHlevelInstance.Dispose();
                     SPEECHlevelInstance = SPEECHlevel[gameplay.level].CreateInstance();
                     SPEECHlevelInstance.Play();
                 }
@@ -1250,7 +1252,7 @@ namespace DragonForce
                     player.lift += currentState.ThumbSticks.Right.Y * 0.01f;
 
                 //WING FLAPS
-                if (currentState.ThumbSticks.Left.Y > 0.2 || player.lift > 0 || player.speed < 0.2 || currentState.IsButtonDown(Buttons.LeftTrigger) || (player.frame < 15 && player.frame > 15))
+                if (currentState.ThumbSticks.Left.Y > 0.2 || player.lift > 0 || player.speed < 0.2 || currentState.IsButtonDown(Buttons.LeftTrigger) || player.frame != 10)
                 {
                     player.frameTimer += 1;
                     if (player.frameTimer > player.frameThreshold)

@@ -553,6 +553,7 @@ namespace DragonForce
                         // hits close together do not overlap.
                         if (FXroar.State == SoundState.Stopped)
                         {
+                            FXroar.Dispose();
                             if (roar == 1) FXroar = FXroar1.CreateInstance();
                             if (roar == 2) FXroar = FXroar2.CreateInstance();
                             FXroar.Play();
@@ -594,6 +595,7 @@ namespace DragonForce
 
                         if (FXroar.State == SoundState.Stopped)
                         {
+                            FXroar.Dispose();
                             if (roar == 1) FXroar = FXroar1.CreateInstance();
                             if (roar == 2) FXroar = FXroar2.CreateInstance();
                             FXroar.Play();

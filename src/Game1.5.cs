@@ -212,9 +212,9 @@ namespace DragonForce
                 if (pointSprite.type == 6) // 3D : sparkles to indicate impact or spawn
                 {
                     pointSprite.speed.Y += 0.001f;
-                    // Scale starts at 0.05 and drops 0.01 a frame, so it passes zero after five
-                    // frames and is negative before the 80-frame fade ends.
-                    pointSprite.scale -= 0.01f;
+                    // Scale starts at 0.05 and drops 0.0005 a frame, to 0.01 when the 80-frame
+                    // fade ends.
+                    pointSprite.scale -= 0.0005f;
                     pointSprite.rotation += 0.05f;
                 }
                 pointSprite.position.X += pointSprite.speed.X;

@@ -111,13 +111,12 @@ namespace DragonForce
                     effect.DirectionalLight0.Enabled = true;
                     effect.DirectionalLight0.Direction = gameplay.lightDirection;
                     effect.PreferPerPixelLighting = true;
-                    effect.FogEnabled = true;
+                    effect.FogEnabled = fogEnabled;
                     effect.FogColor = gameplay.backgroundColor.ToVector3();
                     effect.FogStart = (float)gameplay.fogStart;
                     effect.FogEnd = (float)gameplay.fogDistance;
                     // The matrix order applies the bone transform, then the uniform scale, then
-                    // the caller's full world matrix. fogEnabled is not read here, so fog is
-                    // always on.
+                    // the caller's full world matrix.
                     effect.World = transforms[mesh.ParentBone.Index] * Matrix.CreateScale(scale) * modelMatrix;
                     effect.View = camera.viewMatrix;
                     effect.Projection = camera.projectionMatrix;
@@ -456,8 +455,20 @@ namespace DragonForce
                 Stream stream = container.OpenFile(filename, FileMode.Open);
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(Gameplay));
                 // This replaces the whole gameplay object, so every gameplay field, including
-                // gameState, comes from the file until set below.
-                gameplay = (Gameplay)xmlSerializer.Deserialize(stream);
+                // gameState, comes from the file until set below. A file that does not read as a
+                // Gameplay counts as no save.
+                try
+                {
+                    gameplay = (Gameplay)xmlSerializer.Deserialize(stream);
+                }
+                catch (InvalidOperationException)
+                {
+                    stream.Close();
+                    container.Dispose();
+                    player.loadingGame = false;
+                    gameplay.gameState = "Frontend";
+                    return;
+                }
                 stream.Close();
                 container.Dispose();
                 FXtitleEffect.Play();

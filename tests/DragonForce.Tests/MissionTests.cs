@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -21,7 +22,7 @@ namespace DragonForce.Tests
                 game.Upgrade(1);
                 Assert.False(game.Gameplay.playerFireAvailable);
                 Assert.Equal(350, game.Gameplay.playerEnergyRegenPause);
-                Assert.Equal(Microsoft.Xna.Framework.Audio.SoundState.Playing, game.Field<Microsoft.Xna.Framework.Audio.SoundEffectInstance>("SPEECHlevelInstance").State);
+                Assert.Equal(SoundState.Playing, game.Field<SoundEffectInstance>("SPEECHlevelInstance").State);
             }
         }
 
@@ -31,10 +32,13 @@ namespace DragonForce.Tests
             using (GameDriver game = new GameDriver())
             {
                 game.NewGame();
+                SoundEffectInstance briefing = null;
                 for (int level = 1; level <= 12; level++)
                 {
                     game.Gameplay.gameState = "Upgrade";
                     game.Upgrade(level);
+                    Assert.True(briefing == null || briefing.IsDisposed, "the last briefing's speech is released");
+                    briefing = game.Field<SoundEffectInstance>("SPEECHlevelInstance");
                 }
                 Gameplay stats = game.Gameplay;
                 Assert.Equal(125, stats.playerMaxHealth);
