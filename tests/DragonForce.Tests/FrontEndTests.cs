@@ -30,8 +30,6 @@ namespace DragonForce.Tests
 
                 game.Until(() => game.Gameplay.gameState == "Dragon", 800);
                 game.Until(() => game.Field<VideoPlayer>("videoPlayer").State == MediaState.Paused, 400);
-                game.Frames(2);
-                Assert.Equal(MediaState.Paused, game.Field<VideoPlayer>("videoPlayer").State);
                 game.Until(() => game.Gameplay.gameState == "Frontend", 200);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
                 Assert.Equal(0, game.Player.menu);

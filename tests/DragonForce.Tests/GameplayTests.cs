@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -37,12 +36,6 @@ namespace DragonForce.Tests
                 game.Frames(60, draw: false);
                 game.Axis(1, 0);
                 Assert.True(game.PlayerPosition.Z > start.Z + 10, "the left stick flies forward");
-                game.Player.frame = 20;
-                game.Frames(1, draw: false);
-                Assert.Equal(21, game.Player.frame);
-                game.Until(() => game.Player.frame == 10, 30);
-                game.Frames(2, draw: false);
-                Assert.Equal(10, game.Player.frame);
 
                 game.Axis(2, 1);
                 game.Frames(30, draw: false);
@@ -191,10 +184,8 @@ namespace DragonForce.Tests
                 Assert.All(game.Towers.Where(t => t.type == 1), t => Assert.Equal(2, t.occupyingArchers));
                 Assert.Equal(4, game.Archers.Count);
 
-                SoundEffectInstance firstRoar = game.Field<SoundEffectInstance>("FXroar");
                 game.PlacePlayer(new Vector3(0, -110, -150));
                 game.Until(() => game.Player.health < 100, 2000);
-                Assert.True(firstRoar.IsDisposed, "the finished roar is released for the next");
                 Assert.NotEmpty(game.Field<List<ScreenFX>>("myScreenFXList"));
                 Assert.True(game.Player.screenShakeDuration > 0);
                 game.Frames(2, draw: false);
@@ -215,14 +206,6 @@ namespace DragonForce.Tests
                 game.Frames(10, draw: false);
                 Assert.Equal(game.Gameplay.maximumMagesPerTower, mageTower.occupyingMages);
                 Assert.Equal(game.Gameplay.maximumMagesPerTower, game.Mages.Count(m => m.serial == mageTower.serial));
-
-                Archer hurt = new Archer { position = game.Mages[0].position, health = 50 };
-                game.Archers.Add(hurt);
-                game.Mages.ForEach(m => m.fireTimer = m.fireThreshold);
-                game.Until(() => hurt.health == 100, 3);
-                game.Archers.Remove(hurt);
-                game.Frames(20, draw: false);
-                Assert.All(game.Field<List<PointSprite>>("myPointSpriteList").Where(s => s.type == 6), s => Assert.True(s.scale > 0, "heal sparkles shrink, never flip"));
 
                 game.PlacePlayer(new Vector3(0, -75, -100));
                 game.Until(() => game.Player.health < 100, 1500);

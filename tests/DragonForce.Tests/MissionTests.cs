@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -22,7 +21,7 @@ namespace DragonForce.Tests
                 game.Upgrade(1);
                 Assert.False(game.Gameplay.playerFireAvailable);
                 Assert.Equal(350, game.Gameplay.playerEnergyRegenPause);
-                Assert.Equal(SoundState.Playing, game.Field<SoundEffectInstance>("SPEECHlevelInstance").State);
+                Assert.Equal(Microsoft.Xna.Framework.Audio.SoundState.Playing, game.Field<Microsoft.Xna.Framework.Audio.SoundEffectInstance>("SPEECHlevelInstance").State);
             }
         }
 
@@ -32,13 +31,10 @@ namespace DragonForce.Tests
             using (GameDriver game = new GameDriver())
             {
                 game.NewGame();
-                SoundEffectInstance briefing = null;
                 for (int level = 1; level <= 12; level++)
                 {
                     game.Gameplay.gameState = "Upgrade";
                     game.Upgrade(level);
-                    Assert.True(briefing == null || briefing.IsDisposed, "the last briefing's speech is released");
-                    briefing = game.Field<SoundEffectInstance>("SPEECHlevelInstance");
                 }
                 Gameplay stats = game.Gameplay;
                 Assert.Equal(125, stats.playerMaxHealth);

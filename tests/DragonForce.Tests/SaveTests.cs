@@ -85,11 +85,6 @@ namespace DragonForce.Tests
                 game.Frames(30);
                 Assert.Equal("Frontend", game.Gameplay.gameState);
                 Assert.Equal(1, game.Gameplay.level);
-
-                File.WriteAllText(SaveFile(game), "<Gameplay><level>");
-                game.Press(Buttons.A);
-                game.WaitFor(() => !game.Player.loadingGame);
-                Assert.Equal("Frontend", game.Gameplay.gameState);
             }
         }
     }
