@@ -102,6 +102,7 @@ namespace DragonForce.Tests
             using (GameDriver game = new GameDriver(fullMode: true))
             {
                 game.StartMission(1);
+                game.WaitFor(() => !game.Player.savingGame); // the new game's save
                 game.Towers.ForEach(t => t.health = 0);
                 game.Frames(2);
                 Assert.All(game.Towers, t => Assert.True(t.isDead));
