@@ -33,8 +33,8 @@ namespace DragonForce
 
                     effect.FogEnabled = true;
                     effect.FogColor = (gameplay.backgroundColor.ToVector3());
-                    effect.FogStart = (float)gameplay.fogStart;
-                    effect.FogEnd = (float)gameplay.fogDistance;
+                    effect.FogStart = gameplay.fogStart;
+                    effect.FogEnd = gameplay.fogDistance;
 
                 }
                 aMesh.Draw();
@@ -49,9 +49,8 @@ namespace DragonForce
         public void updateArchers()
         {
 
-            foreach (Archer anArcher in myArcherList) // for each creature
+            foreach (Archer theArcher in myArcherList) // for each creature
             {
-                Archer theArcher = anArcher;
 
                 if (Vector3.Distance(theArcher.position, camera.desiredTarget) < theArcher.attackRange)
                 {
@@ -96,9 +95,8 @@ namespace DragonForce
 
             //~~~~~~~ check for dead creatures~~~~~
 
-            foreach (Archer anArcher in myArcherList) // for each creature
+            foreach (Archer theArcher in myArcherList) // for each creature
             {
-                Archer theArcher = anArcher;
 
                 // The !isDead test makes the death setup run only once per creature. Without it,
                 // the sound would replay and the tower's occupant count would drop again on every
@@ -113,7 +111,7 @@ namespace DragonForce
                     // Random.Next(1, 3) returns only 1 or 2, so each horizontal axis moves either
                     // + or - and is never still. Y is always 1, but the Y motion below does not
                     // read it.
-                    theArcher.deathDirection = new Vector3((float)randomizer.Next(1, 3), (float)randomizer.Next(1, 3), 1);
+                    theArcher.deathDirection = new Vector3(randomizer.Next(1, 3), randomizer.Next(1, 3), 1);
 
 
                     int rando = randomizer.Next(1, 4);
@@ -168,9 +166,8 @@ namespace DragonForce
             //~~~~~~~ aim at player ~~~~~~~~
 
 
-            foreach (Archer anArcher in myArcherList) // for each creature
+            foreach (Archer theArcher in myArcherList) // for each creature
             {
-                Archer theArcher = anArcher;
 
                 if (Vector3.Distance(camera.desiredTarget, theArcher.position) < theArcher.attackRange)
                 {
@@ -275,9 +272,8 @@ namespace DragonForce
 
             //~~~~~~ delete dead creatures
 
-            foreach (Archer anArcher in myArcherDeleteList)
+            foreach (Archer theArcher in myArcherDeleteList)
             {
-                Archer theArcher = anArcher;
                 myArcherList.Remove(theArcher);
             }
 
@@ -303,7 +299,7 @@ namespace DragonForce
                     aMage.deathSpeed.Z = 0.3f;
                     aMage.deathSpeed.Y = 0.3f;
 
-                    aMage.deathDirection = new Vector3((float)randomizer.Next(1, 3), (float)randomizer.Next(1, 3), 1);
+                    aMage.deathDirection = new Vector3(randomizer.Next(1, 3), randomizer.Next(1, 3), 1);
 
 
                     int rando = randomizer.Next(1, 4);
@@ -504,9 +500,8 @@ namespace DragonForce
 
         public void updateEnemyBullets()
         {
-            foreach (EnemyBullet anEnemyBullet in myEnemyBulletList) // for each enemyBullet
+            foreach (EnemyBullet theEnemyBullet in myEnemyBulletList) // for each enemyBullet
             {
-                EnemyBullet theEnemyBullet = anEnemyBullet;
 
                 // The bullet moves along its matrix Forward by speed units each tick. Acceleration
                 // is added after the move, so it only takes effect from the next tick.
@@ -536,9 +531,8 @@ namespace DragonForce
 
                         if (talkMaybe == 10)
                         {
-                            foreach (Archer anArcherOne in myArcherList) // for each archer
+                            foreach (Archer theArcherOne in myArcherList) // for each archer
                             {
-                                Archer theArcherOne = anArcherOne;
 
                                 if (theArcherOne.serial == theEnemyBullet.serial)
                                 {
@@ -580,9 +574,8 @@ namespace DragonForce
 
                         if (talkMaybe == 10)
                         {
-                            foreach (Archer anArcherOne in myArcherList) // for each archer
+                            foreach (Archer theArcherOne in myArcherList) // for each archer
                             {
-                                Archer theArcherOne = anArcherOne;
 
                                 if (theArcherOne.serial == theEnemyBullet.serial)
                                 {
@@ -669,9 +662,8 @@ namespace DragonForce
                 }
             }
 
-            foreach (EnemyBullet anEnemyBullet in myEnemyBulletDeleteList)
+            foreach (EnemyBullet theEnemyBullet in myEnemyBulletDeleteList)
             {
-                EnemyBullet theEnemyBullet = anEnemyBullet;
                 myEnemyBulletList.Remove(theEnemyBullet);
             }
 
@@ -684,9 +676,8 @@ namespace DragonForce
 
         public void drawEnemyBullets()
         {
-            foreach (EnemyBullet anEnemyBullet in myEnemyBulletList) // for each enemyBullet
+            foreach (EnemyBullet theEnemyBullet in myEnemyBulletList) // for each enemyBullet
             {
-                EnemyBullet theEnemyBullet = anEnemyBullet;
 
 
                 // The point is moved into view space and then through invertY. Its X and Y are
@@ -720,9 +711,8 @@ namespace DragonForce
         public void updatePlayerBullets()
         {
 
-            foreach (PlayerBullet aPlayerBullet in myPlayerBulletList) // for each playerBullet
+            foreach (PlayerBullet thePlayerBullet in myPlayerBulletList) // for each playerBullet
             {
-                PlayerBullet thePlayerBullet = aPlayerBullet;
 
                 // Only type-2 shots burst on the ground. Type-1 fire is removed when its alpha
                 // fades out.
@@ -738,9 +728,8 @@ namespace DragonForce
                 }
 
 
-                foreach (Archer anArcher in myArcherList) // for each archer
+                foreach (Archer theArcher in myArcherList) // for each archer
                 {
-                    Archer theArcher = anArcher;
 
                     // Archers are tested at 5 units and mages at 4, both measured around a point
                     // two units above their position.
@@ -769,9 +758,8 @@ namespace DragonForce
 
 
 
-                foreach (Mage aMage in myMageList) // for each mage
+                foreach (Mage theMage in myMageList) // for each mage
                 {
-                    Mage theMage = aMage;
 
                     if (Vector3.Distance(thePlayerBullet.position, new Vector3(theMage.position.X, theMage.position.Y + 2, theMage.position.Z)) < 4)
                     {
@@ -795,9 +783,8 @@ namespace DragonForce
 
 
 
-                foreach (Tower aTower in myTowerList) // for each tower
+                foreach (Tower theTower in myTowerList) // for each tower
                 {
-                    Tower theTower = aTower;
 
                     if (theTower.type == 1)
                     {
@@ -963,9 +950,8 @@ namespace DragonForce
 
 
 
-            foreach (PlayerBullet aPlayerBullet in myPlayerBulletDeleteList)
+            foreach (PlayerBullet thePlayerBullet in myPlayerBulletDeleteList)
             {
-                PlayerBullet thePlayerBullet = aPlayerBullet;
                 myPlayerBulletList.Remove(thePlayerBullet);
             }
 
@@ -980,9 +966,8 @@ namespace DragonForce
 
         public void drawPlayerBullets()
         {
-            foreach (PlayerBullet aPlayerBullet in myPlayerBulletList) // for each playerBullet
+            foreach (PlayerBullet thePlayerBullet in myPlayerBulletList) // for each playerBullet
             {
-                PlayerBullet thePlayerBullet = aPlayerBullet;
 
 
                 thePlayerBullet.convertedPosition = Vector3.Transform(thePlayerBullet.position, camera.viewMatrix * invertY);

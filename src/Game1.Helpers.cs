@@ -113,8 +113,8 @@ namespace DragonForce
                     effect.PreferPerPixelLighting = true;
                     effect.FogEnabled = fogEnabled;
                     effect.FogColor = gameplay.backgroundColor.ToVector3();
-                    effect.FogStart = (float)gameplay.fogStart;
-                    effect.FogEnd = (float)gameplay.fogDistance;
+                    effect.FogStart = gameplay.fogStart;
+                    effect.FogEnd = gameplay.fogDistance;
                     // The matrix order applies the bone transform, then the uniform scale, then
                     // the caller's full world matrix.
                     effect.World = transforms[mesh.ParentBone.Index] * Matrix.CreateScale(scale) * modelMatrix;
@@ -141,8 +141,8 @@ namespace DragonForce
                     effect.PreferPerPixelLighting = false;
                     effect.FogEnabled = fogEnabled;
                     effect.FogColor = gameplay.backgroundColor.ToVector3();
-                    effect.FogStart = (float)gameplay.fogStart;
-                    effect.FogEnd = (float)gameplay.fogDistance;
+                    effect.FogStart = gameplay.fogStart;
+                    effect.FogEnd = gameplay.fogDistance;
                     // Order matters: bone, scale, rotate Z, then Y, then X, and translate last.
                     // Moving the translation earlier would make the model orbit the origin instead
                     // of turning in place.
@@ -173,8 +173,8 @@ namespace DragonForce
                     effect.PreferPerPixelLighting = true;
                     effect.FogEnabled = true;
                     effect.FogColor = gameplay.backgroundColor.ToVector3();
-                    effect.FogStart = (float)gameplay.fogStart;
-                    effect.FogEnd = (float)gameplay.fogDistance;
+                    effect.FogStart = gameplay.fogStart;
+                    effect.FogEnd = gameplay.fogDistance;
                     effect.World = transforms[mesh.ParentBone.Index] * Matrix.CreateScale(scale) * Matrix.CreateRotationZ(rotationZ) * Matrix.CreateRotationY(rotationY) * Matrix.CreateRotationX(rotationX) * Matrix.CreateTranslation(position);
                     effect.View = camera.viewMatrix;
                     effect.Projection = camera.projectionMatrix;
@@ -201,8 +201,8 @@ namespace DragonForce
                     // Fades to black rather than the background colour, unlike the other draw
                     // methods.
                     effect.FogColor = Color.Black.ToVector3();
-                    effect.FogStart = (float)gameplay.fogStart;
-                    effect.FogEnd = (float)gameplay.fogDistance;
+                    effect.FogStart = gameplay.fogStart;
+                    effect.FogEnd = gameplay.fogDistance;
                     // Positioned at cubeWorld, the spot set by tile 100 in populateTiles, and
                     // rotated about X and Z only.
                     effect.World = transforms[mesh.ParentBone.Index] * Matrix.CreateScale(scale) * Matrix.CreateRotationZ(rotationZ) * Matrix.CreateRotationX(rotationX) * cubeWorld;
@@ -325,7 +325,7 @@ namespace DragonForce
             Vector2 FontOrigin = spriteFont.MeasureString(text);
             // The text is centred horizontally by half its measured width. Every drop shadow is
             // drawn first, offset about 3 pixels, so the text sits on top.
-            int x = (int)ScreenWidth / 2 - (int)FontOrigin.X / 2;
+            int x = ScreenWidth / 2 - (int)FontOrigin.X / 2;
             int PointY = (int)(ScreenHeight * 0.7f);
             float buttonScale = 0;
             // Only 1280 and 1920 widths give a button size. Any other width leaves buttonScale at

@@ -364,7 +364,7 @@ namespace DragonForce
                 // The aim is raised 4 units plus ten times the player's lift, so the crosshair
                 // follows climbing and diving.
                 Vector3 targetVector = new Vector3(camera.desiredTarget.X, camera.desiredTarget.Y + 4 + player.lift * 10, camera.desiredTarget.Z) -
-                    new Vector3(camera.desiredPosition.X, camera.desiredPosition.Y, camera.desiredPosition.Z);
+                    camera.desiredPosition;
                 targetVector.Normalize();
                 // Acos of the dot product gives the angle from Vector3.Forward; both are unit
                 // vectors, so the dot stays in [-1, 1] barring rounding.

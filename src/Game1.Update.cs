@@ -1370,10 +1370,7 @@ namespace DragonForce
                         camera.desiredTarget.X,
                         camera.desiredTarget.Y + 4 + (player.lift * 10),
                         camera.desiredTarget.Z)
-                        - new Vector3(
-                            camera.desiredPosition.X,
-                            camera.desiredPosition.Y,
-                            camera.desiredPosition.Z);
+                        - camera.desiredPosition;
                 shootDir.Normalize();
                 // Builds the rotation that turns Forward onto shootDir. If shootDir is exactly
                 // Forward or Backward, the cross product is zero and its Normalize gives NaN.
