@@ -43,12 +43,12 @@ namespace DragonForce
 
                 spriteBatch.Draw(TEXtitleScreen, new Rectangle(0, 0, screenWidth, screenHeight), Color.White);
 
-                drawCentered("TRIAL MODE OVER", screenWidth, screenHeight, 0.2f, 0, Color.Orange, TEXTdragonForceHD, spriteBatch);
-                drawCentered("PURCHASE TO UNLOCK A DOZEN", screenWidth, screenHeight, 0.3f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
-                drawCentered("LEVELS AND UPGRADES", screenWidth, screenHeight, 0.4f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
-                drawCentered("IN YOUR QUEST TO DESTROY", screenWidth, screenHeight, 0.5f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
-                drawCentered("MANKIND AND BRING ABOUT", screenWidth, screenHeight, 0.6f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
-                drawCentered("A NEW DRAGON AGE!", screenWidth, screenHeight, 0.7f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                drawCentered("TRIAL MODE OVER", screenWidth, screenHeight, 0.2f, 0, Color.Orange, TEXTdragonForce, spriteBatch);
+                drawCentered("PURCHASE TO UNLOCK A DOZEN", screenWidth, screenHeight, 0.3f, 0, Color.White, TEXTdragonForce, spriteBatch);
+                drawCentered("LEVELS AND UPGRADES", screenWidth, screenHeight, 0.4f, 0, Color.White, TEXTdragonForce, spriteBatch);
+                drawCentered("IN YOUR QUEST TO DESTROY", screenWidth, screenHeight, 0.5f, 0, Color.White, TEXTdragonForce, spriteBatch);
+                drawCentered("MANKIND AND BRING ABOUT", screenWidth, screenHeight, 0.6f, 0, Color.White, TEXTdragonForce, spriteBatch);
+                drawCentered("A NEW DRAGON AGE!", screenWidth, screenHeight, 0.7f, 0, Color.White, TEXTdragonForce, spriteBatch);
 
                 spriteBatch.Draw(TEXfade, new Rectangle(0, 0, screenWidth, screenHeight), Color.White);
                 spriteBatch.End();
@@ -108,7 +108,7 @@ namespace DragonForce
                 if (player.menu == 0)
                 {
 
-                    drawCentered("Press Start", screenWidth, screenHeight, 0.0f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Press Start", screenWidth, screenHeight, 0.0f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
 
                     // The logo has layouts for 1920 and 1280 widths only; any other width draws no
                     // logo. At 1920x1080 it is 1420x360 at (250, 100), and at 1280x720 it is
@@ -125,38 +125,38 @@ namespace DragonForce
                 #region Menu 1
                 if (player.menu == 1)
                 {
-                    drawCentered("MAIN MENU", screenWidth, screenHeight, 0.2f, 0, player.menuTitleColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("MAIN MENU", screenWidth, screenHeight, 0.2f, 0, player.menuTitleColor, TEXTdragonForce, spriteBatch);
 
                     // draw new game option
                     if (player.menuItem == 1)
-                        drawCentered("New Game", screenWidth, screenHeight, 0.3f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("New Game", screenWidth, screenHeight, 0.3f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("New Game", screenWidth, screenHeight, 0.3f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("New Game", screenWidth, screenHeight, 0.3f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                     // draw continue game option
                     if (player.menuItem == 2)
-                        drawCentered("Continue", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Continue", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("Continue", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Continue", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                     // draw Graphics settings option
                     if (player.menuItem == 3)
-                        drawCentered("Graphics Settings", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Graphics Settings", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("Graphics Settings", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Graphics Settings", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
 
                     // draw music settings option
                     if (player.menuItem == 4)
-                        drawCentered("Music Settings", screenWidth, screenHeight, 0.6f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Music Settings", screenWidth, screenHeight, 0.6f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("Music Settings", screenWidth, screenHeight, 0.6f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Music Settings", screenWidth, screenHeight, 0.6f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                     // draw quit game option
                     if (player.menuItem == 5)
-                        drawCentered("Return To Dashboard", screenWidth, screenHeight, 0.7f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Return To Dashboard", screenWidth, screenHeight, 0.7f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("Return To Dashboard", screenWidth, screenHeight, 0.7f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Return To Dashboard", screenWidth, screenHeight, 0.7f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                 }
 
@@ -165,19 +165,19 @@ namespace DragonForce
                 #region Menu 2
                 if (player.menu == 2)
                 {
-                    drawCentered("WARNING: All Saved Progress Will Be Lost!", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("WARNING: All Saved Progress Will Be Lost!", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForce, spriteBatch);
 
                     // draw new game option
                     if (player.menuItem == 1)
-                        drawCentered("New Game", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("New Game", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("New Game", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("New Game", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                     // draw main menu option
                     if (player.menuItem == 2)
-                        drawCentered("Main Menu", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Main Menu", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("Main Menu", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Main Menu", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                 }
                 #endregion
@@ -189,28 +189,28 @@ namespace DragonForce
                     // shows a single dismiss option.
                     if (!Guide.IsTrialMode)
                     {
-                        drawCentered("Continue From Last Saved Game?", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Continue From Last Saved Game?", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForce, spriteBatch);
 
                         // draw yes option
                         if (player.menuItem == 1)
-                            drawCentered("Yes", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                            drawCentered("Yes", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                         else
-                            drawCentered("Yes", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                            drawCentered("Yes", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                         // draw no option
                         if (player.menuItem == 2)
-                            drawCentered("No", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                            drawCentered("No", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                         else
-                            drawCentered("No", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                            drawCentered("No", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
                     }
                     else
                     {
-                        drawCentered("Saved Games Not Available In Trial", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Saved Games Not Available In Trial", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForce, spriteBatch);
 
                         if (player.menuItem == 1)
-                            drawCentered("Bummer!", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                            drawCentered("Bummer!", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                         else
-                            drawCentered("Bummer!", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                            drawCentered("Bummer!", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                     }
 
@@ -220,19 +220,19 @@ namespace DragonForce
                 #region Menu 4
                 if (player.menu == 4)
                 {
-                    drawCentered("GRAPHICS SETTINGS", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("GRAPHICS SETTINGS", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForce, spriteBatch);
 
                     // draw Standard Resolution Option
                     if (player.menuItem == 1)
-                        drawCentered("1280 x 720", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("1280 x 720", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("1280 x 720", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("1280 x 720", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                     // draw HD Resolution Option
                     if (player.menuItem == 2)
-                        drawCentered("1920 x 1080", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("1920 x 1080", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("1920 x 1080", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("1920 x 1080", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
 
                 }
@@ -241,19 +241,19 @@ namespace DragonForce
                 #region Menu 5
                 if (player.menu == 5)
                 {
-                    drawCentered("MUSIC SETTINGS", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("MUSIC SETTINGS", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForce, spriteBatch);
 
                     // draw Music On
                     if (player.menuItem == 1)
-                        drawCentered("Music On", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Music On", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("Music On", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Music On", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                     // draw Music Off
                     if (player.menuItem == 2)
-                        drawCentered("Music Off", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Music Off", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("Music Off", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Music Off", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
 
                 }
@@ -262,17 +262,17 @@ namespace DragonForce
                 #region Menu 6
                 if (player.menu == 6)
                 {
-                    drawCentered("Are You Sure You Want To Quit?", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Are You Sure You Want To Quit?", screenWidth, screenHeight, 0.3f, 0, player.menuTitleColor, TEXTdragonForce, spriteBatch);
 
                     if (player.menuItem == 1)
-                        drawCentered("Yes", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Yes", screenWidth, screenHeight, 0.4f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("Yes", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Yes", screenWidth, screenHeight, 0.4f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
 
                     if (player.menuItem == 2)
-                        drawCentered("No", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("No", screenWidth, screenHeight, 0.5f, 0, player.menuSelectColor, TEXTdragonForce, spriteBatch);
                     else
-                        drawCentered("No", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("No", screenWidth, screenHeight, 0.5f, 0, player.menuColor, TEXTdragonForce, spriteBatch);
                 }
                 #endregion
 
@@ -324,40 +324,40 @@ namespace DragonForce
                 // Only levels 1 to 12 have an upgrade message; any other level shows the map with
                 // no text.
                 if (gameplay.level == 1)
-                    drawCentered("Fireball Upgrade Unlocked", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Fireball Upgrade Unlocked", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 2)
-                    drawCentered("Energy Recharge Rate Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Energy Recharge Rate Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 3)
-                    drawCentered("Fireball Range Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Fireball Range Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 4)
-                    drawCentered("Flame-Breath Upgrade Unlocked", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Flame-Breath Upgrade Unlocked", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 5)
-                    drawCentered("Fireball Damage Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Fireball Damage Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 6)
-                    drawCentered("Energy Recharge-Rate Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Energy Recharge-Rate Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 7)
-                    drawCentered("Flame-Breath Damage Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Flame-Breath Damage Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 8)
-                    drawCentered("Fireball Fire-rate Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Fireball Fire-rate Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 9)
-                    drawCentered("Energy Recharge Rate Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Energy Recharge Rate Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 10)
-                    drawCentered("Fireball Damage Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Fireball Damage Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 11)
-                    drawCentered("Health +25%   Energy +25%", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Health +25%   Energy +25%", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (gameplay.level == 12)
-                    drawCentered("Flame-Breath Damage Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Flame-Breath Damage Upgraded", screenWidth, screenHeight, player.upgradePosition, 10, Color.White, TEXTdragonForce, spriteBatch);
 
                 spriteBatch.End();
             }
@@ -585,7 +585,7 @@ namespace DragonForce
                     {
                         if (player.demoTimer < player.demoThreshold)
                         {
-                            drawCentered("CLEAR TOWERS BEFORE ATTACKING THEM!", screenWidth, screenHeight, 0.2f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                            drawCentered("CLEAR TOWERS BEFORE ATTACKING THEM!", screenWidth, screenHeight, 0.2f, 0, Color.White, TEXTdragonForce, spriteBatch);
                         }
                     }
                 }
@@ -597,26 +597,26 @@ namespace DragonForce
                 if (player.messageTimer < player.messageSpeed)
                 {
                     if (player.fireType == 1)
-                        drawCentered("FLAME-BREATH SELECTED", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("FLAME-BREATH SELECTED", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForce, spriteBatch);
                     if (player.fireType == 2)
-                        drawCentered("FIREBALL SELECTED", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("FIREBALL SELECTED", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForce, spriteBatch);
 
                 }
 
                 else if (player.invertMessageTimer < player.invertMessageSpeed)
                 {
                     if (gameplay.controllerInverted == true)
-                        drawCentered("Y-AXIS INVERTED", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Y-AXIS INVERTED", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForce, spriteBatch);
                     if (gameplay.controllerInverted == false)
-                        drawCentered("Y-AXIS NORMAL", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("Y-AXIS NORMAL", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForce, spriteBatch);
                 }
 
                 else if (player.targetTimer < player.targetSpeed)
                 {
                     if (gameplay.targetOn == true)
-                        drawCentered("TARGET ON", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("TARGET ON", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForce, spriteBatch);
                     if (gameplay.targetOn == false)
-                        drawCentered("TARGET OFF", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                        drawCentered("TARGET OFF", screenWidth, screenHeight, 0, 0, Color.White, TEXTdragonForce, spriteBatch);
                 }
                 #endregion
 
@@ -629,10 +629,10 @@ namespace DragonForce
                         // Seconds below 10 get a leading zero: 3 minutes and 7 seconds shows as
                         // 3:07, not 3:7.
                         if (player.timerSeconds >= 10)
-                            drawCentered((player.timerMinutes + ":" + player.timerSeconds), screenWidth, screenHeight, 0.1f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                            drawCentered((player.timerMinutes + ":" + player.timerSeconds), screenWidth, screenHeight, 0.1f, 0, Color.White, TEXTdragonForce, spriteBatch);
 
                         if (player.timerSeconds < 10)
-                            drawCentered((player.timerMinutes + ":0" + player.timerSeconds), screenWidth, screenHeight, 0.1f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                            drawCentered((player.timerMinutes + ":0" + player.timerSeconds), screenWidth, screenHeight, 0.1f, 0, Color.White, TEXTdragonForce, spriteBatch);
 
                     }
 
@@ -661,12 +661,12 @@ namespace DragonForce
                     spriteBatch.Draw(TEXfade, new Rectangle(0, 0, screenWidth, screenHeight), Color.White);
 
                     // pause title
-                    drawCentered("GAME PAUSED", screenWidth, screenHeight, 0.45f, 0, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("GAME PAUSED", screenWidth, screenHeight, 0.45f, 0, Color.White, TEXTdragonForce, spriteBatch);
 
-                    drawCentered("RESUME", screenWidth, screenHeight, 0.0f, 1, Color.Gray, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("RESUME", screenWidth, screenHeight, 0.0f, 1, Color.Gray, TEXTdragonForce, spriteBatch);
                     // The last argument to drawCentered is 1 or 2 here and on the mission screen,
                     // giving the two options separate slots at the same 0.0 position.
-                    drawCentered("QUIT GAME", screenWidth, screenHeight, 0.0f, 2, Color.Gray, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("QUIT GAME", screenWidth, screenHeight, 0.0f, 2, Color.Gray, TEXTdragonForce, spriteBatch);
                 }
 
                 #endregion
@@ -702,12 +702,12 @@ namespace DragonForce
                 // winCondition 2 means the last mission was lost, so the first option reads as a
                 // retry instead of a start.
                 if (player.winCondition != 2)
-                    drawCentered("START MISSION", screenWidth, screenHeight, 0, 1, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("START MISSION", screenWidth, screenHeight, 0, 1, Color.White, TEXTdragonForce, spriteBatch);
 
                 if (player.winCondition == 2)
-                    drawCentered("RETRY MISSION", screenWidth, screenHeight, 0, 1, Color.White, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("RETRY MISSION", screenWidth, screenHeight, 0, 1, Color.White, TEXTdragonForce, spriteBatch);
 
-                drawCentered("MAIN MENU", screenWidth, screenHeight, 0, 2, Color.White, TEXTdragonForceHD, spriteBatch);
+                drawCentered("MAIN MENU", screenWidth, screenHeight, 0, 2, Color.White, TEXTdragonForce, spriteBatch);
 
                 spriteBatch.End();
 
@@ -736,47 +736,47 @@ namespace DragonForce
                 // Only one credit line shows per frame, chosen by creditsCurrent from 0 to 13;
                 // other values show the background alone.
                 if (player.creditsCurrent == 0)
-                    drawCentered("Congratulations!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Congratulations!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 1)
-                    drawCentered("You Have Defeated The Evil Human Race!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("You Have Defeated The Evil Human Race!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 2)
-                    drawCentered("Thank You For Playing Dragon Forge!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Thank You For Playing Dragon Forge!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 3)
-                    drawCentered("We Hope It Gave You Hours Of Entertainment!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("We Hope It Gave You Hours Of Entertainment!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 4)
-                    drawCentered("Checkout Our Other Indie Games...", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Checkout Our Other Indie Games...", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 5)
-                    drawCentered("Defense Matrix", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Defense Matrix", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 6)
-                    drawCentered("Zombie Attack!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Zombie Attack!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 7)
-                    drawCentered("Origin X", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Origin X", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 8)
-                    drawCentered("Zombiegeddon", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Zombiegeddon", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 9)
-                    drawCentered("Ultimate Drums", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("Ultimate Drums", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 10)
-                    drawCentered("and... Ultimate Electronic Drums.", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("and... Ultimate Electronic Drums.", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
 
                 if (player.creditsCurrent == 11)
-                    drawCentered("BelviTix Relies On Your Support", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("BelviTix Relies On Your Support", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 12)
-                    drawCentered("To Continually Improve Our Games.", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("To Continually Improve Our Games.", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 if (player.creditsCurrent == 13)
-                    drawCentered("We Hope To See You Again... Soon!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForceHD, spriteBatch);
+                    drawCentered("We Hope To See You Again... Soon!", screenWidth, screenWidth, 0.5f, 11, player.creditColor, TEXTdragonForce, spriteBatch);
 
                 spriteBatch.End();
             }

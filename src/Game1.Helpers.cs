@@ -64,12 +64,12 @@ namespace DragonForce
                     if (level.levelBase[level.currentItem] == 2) createObject(new Vector3(x, gameplay.castleLevel, z), 2);
                     if (level.levelBase[level.currentItem] == 3) createObject(new Vector3(x, gameplay.castleLevel, z), 3);
                     if (level.levelBase[level.currentItem] == 4) createObject(new Vector3(x, gameplay.castleLevel, z), 4);
-                    // Tile 100 places no object. It moves cubeWorld, the anchor drawFollowModel
+                    // Tile 100 places no object. It moves playerWorld, the anchor drawFollowModel
                     // draws at, to 30 units above ground in that cell. If several cells hold 100,
                     // the last one read wins.
                     if (level.levelBase[level.currentItem] == 100)
                     {
-                        cubeWorld = Matrix.CreateTranslation(new Vector3(x, gameplay.groundLevel + 30, z));
+                        playerWorld = Matrix.CreateTranslation(new Vector3(x, gameplay.groundLevel + 30, z));
                     }
                     level.currentItem++;
                     // Stops once every entry in levelBase is consumed. A shorter array fills only
@@ -203,9 +203,9 @@ namespace DragonForce
                     effect.FogColor = Color.Black.ToVector3();
                     effect.FogStart = gameplay.fogStart;
                     effect.FogEnd = gameplay.fogDistance;
-                    // Positioned at cubeWorld, the spot set by tile 100 in populateTiles, and
+                    // Positioned at playerWorld, the spot set by tile 100 in populateTiles, and
                     // rotated about X and Z only.
-                    effect.World = transforms[mesh.ParentBone.Index] * Matrix.CreateScale(scale) * Matrix.CreateRotationZ(rotationZ) * Matrix.CreateRotationX(rotationX) * cubeWorld;
+                    effect.World = transforms[mesh.ParentBone.Index] * Matrix.CreateScale(scale) * Matrix.CreateRotationZ(rotationZ) * Matrix.CreateRotationX(rotationX) * playerWorld;
                     effect.View = camera.viewMatrix;
                     effect.Projection = camera.projectionMatrix;
                 }
@@ -259,9 +259,9 @@ namespace DragonForce
         /// </summary>
         public Boolean IsInFOV(Vector3 position, Vector3 facingFirst, Vector3 posSecond, double fov)
         {
-            Vector3 ToOlaf = posSecond - position;
-            ToOlaf.Normalize();
-            float DotProd = Vector3.Dot(facingFirst, ToOlaf);
+            Vector3 toSecond = posSecond - position;
+            toSecond.Normalize();
+            float DotProd = Vector3.Dot(facingFirst, toSecond);
             // If the two positions coincide, normalising the zero vector yields NaN, and the
             // comparison then returns false.
             return (DotProd >= Math.Cos(fov));
@@ -322,10 +322,10 @@ namespace DragonForce
         }
         public void drawCentered(String text, int ScreenWidth, int ScreenHeight, float customHeight, int button, Color drawColor, SpriteFont spriteFont, SpriteBatch spriteBatch)
         {
-            Vector2 FontOrigin = spriteFont.MeasureString(text);
+            Vector2 textSize = spriteFont.MeasureString(text);
             // The text is centred horizontally by half its measured width. Every drop shadow is
             // drawn first, offset about 3 pixels, so the text sits on top.
-            int x = ScreenWidth / 2 - (int)FontOrigin.X / 2;
+            int x = ScreenWidth / 2 - (int)textSize.X / 2;
             int PointY = (int)(ScreenHeight * 0.7f);
             float buttonScale = 0;
             // Only 1280 and 1920 widths give a button size. Any other width leaves buttonScale at

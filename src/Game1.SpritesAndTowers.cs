@@ -713,13 +713,13 @@ namespace DragonForce
                                 // Applying strafe and forward motion once more along the current
                                 // axes is meant to push the player back out of the tower; it
                                 // assumes a matching move was already applied this frame.
-                                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Right * player.strafeSpeed);
-                                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Forward * player.speed);
+                                playerWorld *= Matrix.CreateTranslation(playerWorld.Right * player.strafeSpeed);
+                                playerWorld *= Matrix.CreateTranslation(playerWorld.Forward * player.speed);
                                 // Within the top 1 unit the player's lift is also undone and reset
                                 // to zero, so the player settles on top of the tower.
                                 if (camera.desiredTarget.Y > tower.position.Y + 47) // way too close to the centre of the board
                                 {
-                                    cubeWorld *= Matrix.CreateTranslation(cubeWorld.Down * player.lift);
+                                    playerWorld *= Matrix.CreateTranslation(playerWorld.Down * player.lift);
                                     player.lift = 0;
                                 }
                             }
@@ -736,11 +736,11 @@ namespace DragonForce
                         {
                             if (camera.desiredTarget.Y < tower.position.Y + 37) // cannot exceed the highest position - point behind the camera / viewport     
                             {
-                                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Right * player.strafeSpeed);
-                                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Forward * player.speed);
+                                playerWorld *= Matrix.CreateTranslation(playerWorld.Right * player.strafeSpeed);
+                                playerWorld *= Matrix.CreateTranslation(playerWorld.Forward * player.speed);
                                 if (camera.desiredTarget.Y > tower.position.Y + 35)  // way too close to the centre of the board
                                 {
-                                    cubeWorld *= Matrix.CreateTranslation(cubeWorld.Down * player.lift);
+                                    playerWorld *= Matrix.CreateTranslation(playerWorld.Down * player.lift);
                                     player.lift = 0;
                                 }
                             }
@@ -756,11 +756,11 @@ namespace DragonForce
                         {
                             if (camera.desiredTarget.Y < tower.position.Y + 37) // cannot exceed the highest position - point behind the camera / viewport     
                             {
-                                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Right * player.strafeSpeed);
-                                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Forward * player.speed);
+                                playerWorld *= Matrix.CreateTranslation(playerWorld.Right * player.strafeSpeed);
+                                playerWorld *= Matrix.CreateTranslation(playerWorld.Forward * player.speed);
                                 if (camera.desiredTarget.Y > tower.position.Y + 35)  // way too close to the centre of the board
                                 {
-                                    cubeWorld *= Matrix.CreateTranslation(cubeWorld.Down * player.lift);
+                                    playerWorld *= Matrix.CreateTranslation(playerWorld.Down * player.lift);
                                     player.lift = 0;
                                 }
                             }
@@ -775,11 +775,11 @@ namespace DragonForce
                     {
                         if (Vector2.Distance(new Vector2(camera.desiredTarget.X, camera.desiredTarget.Z), new Vector2(tower.position.X, tower.position.Z)) < 10)
                         {
-                            cubeWorld *= Matrix.CreateTranslation(cubeWorld.Right * player.strafeSpeed);
-                            cubeWorld *= Matrix.CreateTranslation(cubeWorld.Forward * player.speed);
+                            playerWorld *= Matrix.CreateTranslation(playerWorld.Right * player.strafeSpeed);
+                            playerWorld *= Matrix.CreateTranslation(playerWorld.Forward * player.speed);
                             if (camera.desiredTarget.Y > tower.position.Y + 35)   // way too close to the centre of the board
                             {
-                                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Down * player.lift);
+                                playerWorld *= Matrix.CreateTranslation(playerWorld.Down * player.lift);
                                 player.lift = 0;
                             }
                         }

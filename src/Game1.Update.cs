@@ -569,7 +569,7 @@ namespace DragonForce
 
                         // The 720p path loads the SD font into the same field that the 1080p path
                         // fills with the HD font.
-                        TEXTdragonForceHD = Content.Load<SpriteFont>(@"Text\DragonForceSD");
+                        TEXTdragonForce = Content.Load<SpriteFont>(@"Text\DragonForceSD");
                         player.resolutionChangeInProgress = false;
 
                         videoPlayer = new VideoPlayer();
@@ -597,7 +597,7 @@ namespace DragonForce
                         bloom.Visible = true;
                         bloom.ShowBuffer = BloomComponent.IntermediateBuffer.FinalResult;
 
-                        TEXTdragonForceHD = Content.Load<SpriteFont>(@"Text\DragonForceHD");
+                        TEXTdragonForce = Content.Load<SpriteFont>(@"Text\DragonForceHD");
                         player.resolutionChangeInProgress = false;
 
                         videoPlayer = new VideoPlayer();
@@ -899,7 +899,7 @@ namespace DragonForce
                     player.isDead = false;
                     // The player is placed at a fixed start translation with no rotation or
                     // carried-over motion.
-                    cubeWorld = Matrix.CreateTranslation(new Vector3(30, 30, 0));
+                    playerWorld = Matrix.CreateTranslation(new Vector3(30, 30, 0));
                     coneWorld = Matrix.Identity;
                     player.speed = 0;
                     player.strafeSpeed = 0;
@@ -1206,7 +1206,7 @@ namespace DragonForce
                 }
                 else
                 {
-                    cubeWorld *= Matrix.CreateTranslation( cubeWorld.Right * player.strafeSpeed);
+                    playerWorld *= Matrix.CreateTranslation( playerWorld.Right * player.strafeSpeed);
                     player.strafeSpeed = 0;
                 };
                 if (player.strafeSpeed > 0.3f) { player.strafeSpeed = 0.3f; };
@@ -1315,18 +1315,18 @@ namespace DragonForce
 
                 //SET PLAYER SPEED AND PITCH CONTROLLERS
                 if (!currentState.IsButtonDown(Buttons.LeftTrigger))
-                    cubeWorld *= Matrix.CreateTranslation(cubeWorld.Down * -player.lift);
+                    playerWorld *= Matrix.CreateTranslation(playerWorld.Down * -player.lift);
 
                 // Yaw is applied before the translations, so forward and strafe use the new
                 // heading in the same frame.
-                cubeWorld = Matrix.CreateFromAxisAngle(Vector3.Up, -player.turnSpeed) * cubeWorld;
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Forward * -player.speed);
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Left * player.strafeSpeed);
+                playerWorld = Matrix.CreateFromAxisAngle(Vector3.Up, -player.turnSpeed) * playerWorld;
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Forward * -player.speed);
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Left * player.strafeSpeed);
                 
             }
             // Runs in every gameplay frame, alive or dead, so the camera follows the death fall
             // too.
-            camera.Update(cubeWorld);
+            camera.Update(playerWorld);
 
             //Dragon Message
             if (player.messageTimer < player.messageSpeed)
@@ -1536,8 +1536,8 @@ namespace DragonForce
             // within 10 of the ground. isDead then stops the fall.
             if (player.isAlive == false && player.isDead != true)
             {
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Down * .2f);
-                cubeWorld *= Matrix.CreateFromAxisAngle(new Vector3(0, 0, 1), 0.02f);
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Down * .2f);
+                playerWorld *= Matrix.CreateFromAxisAngle(new Vector3(0, 0, 1), 0.02f);
 
 
                 if (camera.desiredTarget.Y < gameplay.groundLevel + 10)
@@ -1603,7 +1603,7 @@ namespace DragonForce
             // also bled off.
             if (camera.desiredTarget.Y < gameplay.groundLevel + 25)
             {
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Down * player.lift);
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Down * player.lift);
                 player.lift = 0;
                 if(player.speed > 0) player.speed -= 0.01f;
             }
@@ -1611,29 +1611,29 @@ namespace DragonForce
             // edges match the strafe check's box of X −255..250 and Z −260..250.
             if (camera.desiredTarget.X > 250)
             {
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Backward * -player.speed);
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Backward * -player.speed);
                 player.speed = 0;
 
             }
             if (camera.desiredTarget.X < -255)
             {
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Backward * -player.speed);
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Backward * -player.speed);
                 player.speed = 0;
             }
             if (camera.desiredTarget.Z > 250)
             {
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Backward * -player.speed);
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Backward * -player.speed);
                 player.speed = 0;
             } 
             if (camera.desiredTarget.Z < -260)
             {
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Backward * -player.speed);
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Backward * -player.speed);
                 player.speed = 0;
             }
             // Above 80, the vertical lift step is undone. Lift is kept, so the player can still
             // descend.
             if (camera.desiredTarget.Y > 80)
-                cubeWorld *= Matrix.CreateTranslation(cubeWorld.Up * -player.lift);
+                playerWorld *= Matrix.CreateTranslation(playerWorld.Up * -player.lift);
             #endregion
 
             

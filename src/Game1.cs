@@ -83,7 +83,7 @@ namespace DragonForce
 
         string cameraModeString;
 
-        Matrix cubeWorld;
+        Matrix playerWorld;
         Matrix coneWorld;
 
         Texture2D TEXcurtain;
@@ -95,7 +95,7 @@ namespace DragonForce
 
         Song SONGintroSong;
 
-        SpriteFont TEXTdragonForceHD;
+        SpriteFont TEXTdragonForce;
 
         SoundEffect FXmenuMove;
         SoundEffect FXmenuSelect;
@@ -268,7 +268,7 @@ namespace DragonForce
 
             viewport = GraphicsDevice.Viewport;
 
-            cubeWorld = Matrix.CreateTranslation(new Vector3(30, 30, 0));
+            playerWorld = Matrix.CreateTranslation(new Vector3(30, 30, 0));
             coneWorld = Matrix.Identity;
 
             // Added before base.Initialize so the component collection also initializes the bloom
@@ -292,12 +292,12 @@ namespace DragonForce
 
             // The font is chosen only for the two widths tested here. With any other screenWidth
             // the font stays null and text drawing fails, so a new resolution needs its own
-            // branch. The 1280 branch loads the SD font even though the field name says HD.
+            // branch. The 1280 branch loads the SD font, the 1920 branch the HD one.
             if (screenWidth== 1280)
-                TEXTdragonForceHD = Content.Load<SpriteFont>(@"Text\DragonForceSD");
+                TEXTdragonForce = Content.Load<SpriteFont>(@"Text\DragonForceSD");
 
             if (screenWidth == 1920)
-                TEXTdragonForceHD = Content.Load<SpriteFont>(@"Text\DragonForceHD");
+                TEXTdragonForce = Content.Load<SpriteFont>(@"Text\DragonForceHD");
 
             TEXcontrols = Content.Load<Texture2D>(@"Textures\Controls");
             TEXtrial = Content.Load<Texture2D>(@"Textures\Trial");

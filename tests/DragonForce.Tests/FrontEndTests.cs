@@ -86,18 +86,18 @@ namespace DragonForce.Tests
             {
                 BloomComponent bloom = game.Field<BloomComponent>("bloom");
                 VideoPlayer videoPlayer = game.Field<VideoPlayer>("videoPlayer");
-                float sdLine = game.Field<SpriteFont>("TEXTdragonForceHD").LineSpacing;
+                float sdLine = game.Field<SpriteFont>("TEXTdragonForce").LineSpacing;
                 PickSecondOption(game, 3);
                 Assert.Equal(1920, game.Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
                 Assert.NotSame(bloom, game.Field<BloomComponent>("bloom"));
                 Assert.NotSame(videoPlayer, game.Field<VideoPlayer>("videoPlayer"));
-                Assert.True(game.Field<SpriteFont>("TEXTdragonForceHD").LineSpacing > sdLine);
+                Assert.True(game.Field<SpriteFont>("TEXTdragonForce").LineSpacing > sdLine);
                 Assert.True(game.LitPixels(new Rectangle(960, 0, 960, 1080)) > 100, "the menu is centred on 1920");
 
                 game.Press(Buttons.DPadUp);
                 game.Press(Buttons.A);
                 Assert.Equal(1280, game.Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
-                Assert.Equal(sdLine, game.Field<SpriteFont>("TEXTdragonForceHD").LineSpacing);
+                Assert.Equal(sdLine, game.Field<SpriteFont>("TEXTdragonForce").LineSpacing);
                 Assert.True(game.LitPixels(Screen) > 1000, "the front end keeps drawing");
             }
         }

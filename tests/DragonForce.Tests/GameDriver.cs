@@ -329,7 +329,7 @@ namespace DragonForce.Tests
 
         public void PlacePlayer(Vector3 position)
         {
-            SetField("cubeWorld", Matrix.CreateTranslation(position));
+            SetField("playerWorld", Matrix.CreateTranslation(position));
             Frames(1);
         }
 

@@ -40,7 +40,7 @@ namespace DragonForce.Tests
                 game.Axis(2, 1);
                 game.Frames(30, draw: false);
                 game.Axis(2, 0);
-                Assert.NotEqual(Matrix.Identity.Forward, game.Field<Matrix>("cubeWorld").Forward);
+                Assert.NotEqual(Matrix.Identity.Forward, game.Field<Matrix>("playerWorld").Forward);
 
                 game.Hold(Buttons.LeftTrigger, true);
                 game.Axis(4, 1);

@@ -91,7 +91,7 @@ namespace DragonForce.Tests
                 Assert.All(game.Archers, a => Assert.Contains(game.Towers, t => t.serial == a.serial && t.type == 1));
                 int start = System.Array.IndexOf(layout, 100);
                 Vector3 expected = new Vector3(-250 + 10 * (start % 50), game.Gameplay.groundLevel + 30, -250 + 10 * (start / 50));
-                Assert.Equal(expected, game.Field<Matrix>("cubeWorld").Translation);
+                Assert.Equal(expected, game.Field<Matrix>("playerWorld").Translation);
                 Assert.True(game.LitPixels(new Rectangle(0, 0, 1280, 720)) > 10000, "the scene is drawn");
             }
         }
